@@ -1,0 +1,2 @@
+<%@ Page language="c#" %>
+<% Response.Redirect("Songs.aspx"); %>
