@@ -1,0 +1,1 @@
+<%@ Page language="c#" Codebehind="ScanStatus.aspx.cs" AutoEventWireup="false" Inherits="MyTunesCS.ScanStatus" %>
