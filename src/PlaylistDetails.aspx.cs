@@ -43,9 +43,9 @@ namespace MyTunesCS
 				LblListID.Text = Request.Params["list_id"];
 
 			// Set up the playlist items
+			PlaylistItemsView.RowFilter = "playlist_id = " + int.Parse(LblListID.Text);
 			if (!IsPostBack)
 			{
-				PlaylistItemsView.RowFilter = "playlist_id = " + int.Parse(LblListID.Text);
 				PlaylistItemsGrid.DataBind();
 			}
 		}
@@ -94,7 +94,7 @@ namespace MyTunesCS
 		private void PlaylistItemsGrid_DeleteCommand(object source, System.Web.UI.WebControls.DataGridCommandEventArgs e)
 		{
 			Global global = (Global)HttpContext.Current.ApplicationInstance;
-			int itemid = int.Parse(((Label)e.Item.FindControl("ItemID")).Text);
+			int itemid = int.Parse(((Label)e.Item.FindControl("LblItemID")).Text);
 			MusicDS.playlist_itemRow item = global.MusicData.playlist_item.FindByid(itemid);
 			if (item != null)
 			{
@@ -102,6 +102,7 @@ namespace MyTunesCS
 				LblStatus.Text = "Removed " + song.title + "<BR>";
 				item.Delete();
 				global.UpdatePlaylistItemTable();				
+				PlaylistItemsGrid.DataBind();
 			}
 			else
 			{
