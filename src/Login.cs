@@ -126,7 +126,7 @@ namespace MyTunesCS
 				else
 				{
 					LblError.Text = "Sorry that secret has expired.  Please visit <a href='" + Request.Url.Scheme + "://" +
-						Request.Url.Host + Request.ServerVariables["SCRIPT_NAME"] + 
+						Request.Url.Authority + Request.ServerVariables["SCRIPT_NAME"] + 
 						"?mode=lostpassword'>the lost password page</a> and try again.";
 					PanelResetPassword.Visible = false;
 				}
@@ -134,7 +134,7 @@ namespace MyTunesCS
 			else
 			{
 				LblError.Text = "Sorry, your secret code is no longer valid.  Please visit <a href='" + Request.Url.Scheme + "://" +
-					Request.Url.Host + Request.ServerVariables["SCRIPT_NAME"] + 
+					Request.Url.Authority + Request.ServerVariables["SCRIPT_NAME"] + 
 					"?mode=lostpassword'>the lost password page</a> and try again.";
 				PanelResetPassword.Visible = false;
 			}
@@ -258,7 +258,7 @@ namespace MyTunesCS
 					msg.Body = "Dear " + row.first_name + " "  + row.last_name + ",\r\n\r\n" +
 						"Someone (hopefully you) recently requested a new password to access the MyTunes web site.\r\n" +
 						"Please click the link below to complete this action.\r\n\r\n" +
-						Request.Url.Scheme + "://" + Request.Url.Host + Request.ServerVariables["SCRIPT_NAME"] + "?mode=resetpassword&secret=" + 
+						Request.Url.Scheme + "://" + Request.Url.Authority + Request.ServerVariables["SCRIPT_NAME"] + "?mode=resetpassword&secret=" + 
 						HttpUtility.UrlEncode(row.secret) + "\r\n\r\n" +
 						"If you did not request this change, do nothing.\r\n\r\n" +
 						"This URL will remain active until " + row.secret_expires.ToString() + "\r\n\r\n" +
