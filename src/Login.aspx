@@ -31,7 +31,7 @@
 				</table>
 				<asp:Button id="BtnLogin" runat="server" Text="Sign in"></asp:Button>
 				<p><asp:HyperLink id="LnkRegister" runat="server" NavigateUrl="Login.aspx?mode=signup">Sign up as a new member</asp:HyperLink><br>
-					<asp:HyperLink id="LnkListPassword" runat="server" NavigateUrl="Login.aspx?mode=lostpassword">Lost your password?</asp:HyperLink></p>
+					<asp:HyperLink id="LnkLostPassword" runat="server" NavigateUrl="Login.aspx?mode=lostpassword">Lost your password?</asp:HyperLink></p>
 			</asp:Panel>
 			<asp:Panel id="PanelRegister" runat="server">
 				<h2>Sign up</h2>

@@ -26,7 +26,7 @@ namespace MyTunesCS
 		protected System.Web.UI.WebControls.CheckBox ChkRememberMe;
 		protected System.Web.UI.WebControls.Button BtnLogin;
 		protected System.Web.UI.WebControls.HyperLink LnkRegister;
-		protected System.Web.UI.WebControls.HyperLink LnkListPassword;
+		protected System.Web.UI.WebControls.HyperLink LnkLostPassword;
 		protected System.Web.UI.WebControls.Panel PanelRegister;
 		protected System.Web.UI.WebControls.TextBox TxtRegisterFirstName;
 		protected System.Web.UI.WebControls.TextBox TxtRegisterLastName;
