@@ -27,7 +27,7 @@
 					<Columns>
 						<asp:BoundColumn DataField="title" HeaderText="Title"></asp:BoundColumn>
 						<asp:TemplateColumn HeaderText="Length">
-							<ItemTemplate><%# TimeFromSeconds(DataBinder.Eval(Container, "DataItem.song_len")) %></ItemTemplate>
+							<ItemTemplate><%# TimeFromMilliseconds(DataBinder.Eval(Container, "DataItem.song_len")) %></ItemTemplate>
 						</asp:TemplateColumn>
 						<asp:HyperLinkColumn Text="Play" DataNavigateUrlField="song_id" DataNavigateUrlFormatString="PlaySong.aspx?song_id={0}"></asp:HyperLinkColumn>
 					</Columns>

@@ -32,7 +32,7 @@
 						</ItemTemplate>
 					</asp:TemplateColumn>
 					<asp:TemplateColumn SortExpression="song_len" HeaderText="Length">
-						<ItemTemplate><%# TimeFromSeconds(DataBinder.Eval(Container, "DataItem.song_len")) %></ItemTemplate>
+						<ItemTemplate><%# TimeFromMilliseconds(DataBinder.Eval(Container, "DataItem.song_len")) %></ItemTemplate>
 					</asp:TemplateColumn>
 				</Columns>
 				<PagerStyle Mode="NumericPages"></PagerStyle>

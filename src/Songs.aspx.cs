@@ -207,7 +207,7 @@ namespace MyTunesCS
 		/// </summary>
 		/// <param name="column">a string giving the total song time in miliseconds</param>
 		/// <returns>A formatted string minutes:seconds</returns>
-		protected string TimeFromSeconds(object column)
+		protected string TimeFromMilliseconds(object column)
 		{
 			string t = ((string)column).Trim();
 		
