@@ -22,7 +22,7 @@ namespace MyTunesCS
 			{	
 				Global global = (Global)HttpContext.Current.ApplicationInstance;
 				
-				int songID = int.Parse(Request.Params["song_id"].ToString());
+				int songID = int.Parse(Request.Params["song_id"]);
 				ArrayList songs = new ArrayList();
 				songs.Add(songID);
 				
