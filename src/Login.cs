@@ -258,7 +258,7 @@ namespace MyTunesCS
 					msg.Body = "Dear " + row.first_name + " "  + row.last_name + ",\r\n\r\n" +
 						"Someone (hopefully you) recently requested a new password to access the MyTunes web site.\r\n" +
 						"Please click the link below to complete this action.\r\n\r\n" +
-						Request.Url.Scheme + "://" + Request.Url.Authority + Request.ServerVariables["SCRIPT_NAME"] + "?mode=resetpassword&secret=" + 
+						ConfigurationSettings.AppSettings["SiteUrl"] + Request.ServerVariables["SCRIPT_NAME"] + "?mode=resetpassword&secret=" + 
 						HttpUtility.UrlEncode(row.secret) + "\r\n\r\n" +
 						"If you did not request this change, do nothing.\r\n\r\n" +
 						"This URL will remain active until " + row.secret_expires.ToString() + "\r\n\r\n" +

@@ -54,7 +54,7 @@ namespace MyTunesCS
 				Response.WriteFile(file.FullName);
 				Response.End();				
 			}
-			else
+			else if (LblError.Text == "")
 			{
 				LblError.Text = "Unable to find song file.";
 			}

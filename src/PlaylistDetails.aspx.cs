@@ -43,7 +43,7 @@ namespace MyTunesCS
 				LblListID.Text = Request.Params["list_id"];
 
 			// Set up the playlist items
-			PlaylistItemsView.RowFilter = "playlist_id = " + int.Parse(LblListID.Text);
+			PlaylistItemsView.RowFilter = "playlist_id = " + int.Parse(LblListID.Text) + " AND Parent(playlistplaylist_item).cust_id = " + Convert.ToInt32(Session["CustID"]);
 			if (!IsPostBack)
 			{
 				PlaylistItemsGrid.DataBind();
@@ -146,7 +146,8 @@ namespace MyTunesCS
 			{
 				int itemid = int.Parse(((Label)item.FindControl("LblItemID")).Text);
 				MusicDS.playlist_itemRow playlistitem = global.MusicData.playlist_item.FindByid(itemid);
-				tracklist.Add(playlistitem.song_id);
+				if (playlistitem != null)
+					tracklist.Add(playlistitem.song_id);
 			}
 			global.BuildPlaylist(tracklist);
 		}

@@ -36,14 +36,14 @@ namespace MyTunesCS
 			PlaylistView.Table = db.playlist;
 
 			// Get the customer name for the title
-			MusicDS.customerRow customerRow = db.customer.FindByid((int)Session["CustID"]);
+			MusicDS.customerRow customerRow = db.customer.FindByid(Convert.ToInt32(Session["CustID"]));
 			if (customerRow != null)
 				LblPlaylistTitle.Text = customerRow.first_name + " " + customerRow.last_name + "'s Playlists";
 			else
 				LblPlaylistTitle.Text = "Unknown User's Playlist";
 
 			// List playlists for customer
-			PlaylistView.RowFilter = "cust_id = " + Session["CustID"];
+			PlaylistView.RowFilter = "cust_id = " + Convert.ToInt32(Session["CustID"]);
 
 			if (PlaylistView.Count == 0)
 			{	// Show new playlist controls

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.ComponentModel;
 using System.Data;
+using System.Data.SqlTypes;
 using System.Diagnostics;
 using System.IO;
 using System.Configuration;
@@ -93,6 +94,7 @@ namespace MyTunesCS
 
 		private void DoScan(Global global, string path)
 		{
+			SqlConnection conn = null;
 			try
 			{
 				songsModified = 0;
@@ -108,12 +110,12 @@ namespace MyTunesCS
 				FilterSongs(global.ConnectionString);
 
 				Session["scanStatus"] = "Opening database connection.";
-				SqlConnection conn = new SqlConnection(global.ConnectionString);
+				conn = new SqlConnection(global.ConnectionString);
 				conn.Open();
 
 				SqlCommand recordDate = conn.CreateCommand();
-				recordDate.CommandText = "SELECT date_filemod FROM song WHERE filename LIKE @filename";
-				recordDate.Parameters.Add("@filename",SqlDbType.Text);
+				recordDate.CommandText = "SELECT date_filemod FROM song WHERE filename = @filename";
+				recordDate.Parameters.Add("@filename",SqlDbType.VarChar);
 
 				SqlCommand updateSong = conn.CreateCommand();
 				updateSong.CommandText = "UPDATE song SET title = @title, genre = @genre, track = @track, song_len = @song_len, date_changed = @date_changed,  date_filemod = @date_filemod WHERE filename = @filename";
@@ -123,7 +125,7 @@ namespace MyTunesCS
 				updateSong.Parameters.Add("@song_len",SqlDbType.VarChar);
 				updateSong.Parameters.Add("@date_changed",SqlDbType.DateTime);
 				updateSong.Parameters.Add("@date_filemod",SqlDbType.DateTime);
-				updateSong.Parameters.Add("@filename",SqlDbType.Text);
+				updateSong.Parameters.Add("@filename",SqlDbType.VarChar);
 
 				SqlCommand insertSong = conn.CreateCommand();
 				insertSong.CommandText = "INSERT song (artist_id, album_id, title, filename, genre, track, song_len, nplays, date_added, date_changed, date_filemod) VALUES (@artist_id, @album_id, @title, @filename, @genre, @track, @song_len, @nplays, @date_added, @date_changed, @date_filemod)";
@@ -156,7 +158,7 @@ namespace MyTunesCS
 						lastmod = dateRead.GetDateTime(0);
 					}
 					dateRead.Close();
-					if (lastmod != file.LastWriteTime)
+					if (lastmod != new SqlDateTime(file.LastWriteTime).Value)
 					{
 						ID3 song = new ID3(file.FullName);
 
@@ -214,6 +216,8 @@ namespace MyTunesCS
 			}
 			catch (System.Exception ex)
 			{
+				if (conn != null)
+					conn.Close();
 				Session["scanResult"] = "Error: " + ex.Message;
 			}
 		}
@@ -253,7 +257,7 @@ namespace MyTunesCS
 				if (cmdSelect.ExecuteNonQuery() == 1)
 				{
 					cmdSelect.Parameters.Clear();
-					cmdSelect.CommandText = "SELECT IDENT_CURRENT('artist')";
+					cmdSelect.CommandText = "SELECT @@IDENTITY";
 					artist_id = int.Parse(cmdSelect.ExecuteScalar().ToString());
 				}
 			}
@@ -280,7 +284,7 @@ namespace MyTunesCS
 				if (cmdSelect.ExecuteNonQuery() == 1)
 				{
 					cmdSelect.Parameters.Clear();
-					cmdSelect.CommandText = "SELECT IDENT_CURRENT('album')";
+					cmdSelect.CommandText = "SELECT @@IDENTITY";
 					album_id = int.Parse(cmdSelect.ExecuteScalar().ToString());
 				}
 			}
@@ -299,7 +303,7 @@ namespace MyTunesCS
 			{
 				string filename = readerSelect.GetString(0);
 				DateTime date_filemod = readerSelect.GetDateTime(1);
-				if (mp3Files.Contains(filename) && ((FileInfo)mp3Files[filename]).LastWriteTime == date_filemod)
+				if (mp3Files.Contains(filename) && new SqlDateTime(((FileInfo)mp3Files[filename]).LastWriteTime).Value == date_filemod)
 				{
 					// Already in the database, and hasn't changed, remove from processing
 					songsFiltered++;

@@ -51,7 +51,7 @@ namespace MyTunesCS
 					Session["CustID"]  = custs[0].id;
 				} 
 			}
-			PlaylistView.RowFilter = "cust_id = " + Session["CustID"];
+			PlaylistView.RowFilter = "cust_id = " + Convert.ToInt32(Session["CustID"]);
 
 			// Filter By Category
 			if ( Request.Params["letter"] == null && Request.Params["album_id"] == null )
@@ -74,6 +74,8 @@ namespace MyTunesCS
 				SongGrid.DataBind();
 				ListPlaylists.DataBind();
 			}
+			else
+				SongView.Sort = (string)Session["lastSort"];
 			
 			LblStatus.Text = "";
 		}
@@ -182,6 +184,8 @@ namespace MyTunesCS
 					id.Art.Save(art.FullName, System.Drawing.Imaging.ImageFormat.Jpeg);
 					Bitmap bm1 = (Bitmap) id.Art.GetThumbnailImage(50, 50, dummyCallback, new System.IntPtr());
 					bm1.Save(stAlbumArt.FullName, System.Drawing.Imaging.ImageFormat.Jpeg);
+					bm1.Dispose();
+					id.Art.Dispose();
 				}
 				// Use a placeholder if no art was found
 				else
@@ -239,7 +243,7 @@ namespace MyTunesCS
 			Global g = (Global) HttpContext.Current.ApplicationInstance;
 
 			// Grab the row data from the data source. 
-			int playlistID = Int32.Parse(ListPlaylists.SelectedValue);
+			int playlistID = ListPlaylists.SelectedValue == "" ? 0 : Int32.Parse(ListPlaylists.SelectedValue);
 			MusicDS.playlistRow thisPlaylist = null;
 
 			// Only the current customer's playlists may be chosen

@@ -10,7 +10,8 @@ namespace MyTunesCS.Tests
 	/// </summary>
 	public class Browser
 	{
-		readonly HttpClient client = new HttpClient(new HttpClientHandler { CookieContainer = new CookieContainer() });
+		readonly CookieContainer cookies = new CookieContainer();
+		readonly HttpClient client;
 		static readonly Uri Site = new Uri("http://127.0.0.1:8080/MyTunesCS/");
 		public Uri Url = Site;
 		public HttpResponseMessage Response;
@@ -22,6 +23,19 @@ namespace MyTunesCS.Tests
 		public string Text
 		{
 			get { return Regex.Replace(Regex.Replace(Html, "(?s)<script.*?</script>|<[^>]+>|&nbsp;", " "), @"\s+", " "); }
+		}
+
+		public Browser()
+		{
+			client = new HttpClient(new HttpClientHandler { CookieContainer = cookies });
+		}
+
+		/// <summary>
+		/// Forgets the session, as when it expires, and stays signed in.
+		/// </summary>
+		public void NewSession()
+		{
+			cookies.GetAllCookies()["ASP.NET_SessionId"].Expired = true;
 		}
 
 		public string Get(string path)

@@ -37,6 +37,12 @@ namespace MyTunesCS.Tests
 		{
 			long list = Details("Details remove one");
 			Assert.Contains("Alpha Song Artist One Album One Remove Beta Song Artist Two Album Two Remove", browser.Text);
+			Browser other = new Browser();
+			other.Register("Pat", "Other", "pat@example.com", "pat1");
+			other.SignIn("pat@example.com", "pat1");
+			other.Get("PlaylistDetails.aspx?list_id=" + list);
+			Assert.DoesNotContain("Alpha Song", other.Text);
+
 			browser.Click("Remove");
 			Assert.Contains("Removed Alpha Song", browser.Text);
 			Assert.DoesNotContain("Alpha Song Artist One", browser.Text);
@@ -65,6 +71,14 @@ namespace MyTunesCS.Tests
 
 			browser.Get(browser.Response.RequestMessage.RequestUri.PathAndQuery);
 			browser.Post("BtnPlaySelected", browser.Inputs("chkSelected")[1], "on");
+			Assert.Equal(Play("Beta Song"), browser.Html);
+
+			browser.Get(browser.Response.RequestMessage.RequestUri.PathAndQuery);
+			Browser other = new Browser();
+			other.SignIn(Site.Admin, Site.Password);
+			other.Get(browser.Url.PathAndQuery);
+			other.Click("Remove");
+			browser.Post("BtnPlayAll");
 			Assert.Equal(Play("Beta Song"), browser.Html);
 		}
 	}

@@ -30,7 +30,7 @@ namespace MyTunesCS.Tests
 		[Fact]
 		public void ASecondScanAddsNone()
 		{
-			Assert.Contains("Added: 0,", Site.Scan(site.Administrator));
+			Assert.Contains("Added: 0, Updated: 0, Skipped: 0, Errors: 0", Site.Scan(site.Administrator));
 			Assert.Equal(2L, Site.Sql("SELECT count(*) FROM song"));
 		}
 

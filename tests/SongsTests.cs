@@ -39,13 +39,36 @@ namespace MyTunesCS.Tests
 		}
 
 		[Fact]
-		public void SortingAColumnTwiceReversesIt()
+		public void SortingAColumnTwiceReversesItAndTheOrderStaysOnPostBack()
 		{
 			browser.Get("Songs.aspx");
 			browser.Click("Title");
 			Assert.True(browser.Text.IndexOf("Beta Song") < browser.Text.IndexOf("Alpha Song"));
+			browser.Post("BtnAddToPlaylist");
+			Assert.True(browser.Text.IndexOf("Beta Song") < browser.Text.IndexOf("Alpha Song"));
 			browser.Click("Title");
 			Assert.True(browser.Text.IndexOf("Alpha Song") < browser.Text.IndexOf("Beta Song"));
+			browser.Post("BtnAddToPlaylist");
+			Assert.True(browser.Text.IndexOf("Alpha Song") < browser.Text.IndexOf("Beta Song"));
+		}
+
+		[Fact]
+		public void AMemberWithoutAPlaylistOrACustomerRowStillSeesTheSongs()
+		{
+			Browser member = new Browser();
+			member.Register("Gus", "Gone", "gus@example.com", "gus1");
+			member.SignIn("gus@example.com", "gus1");
+			member.Get("Songs.aspx");
+			member.Post("BtnAddToPlaylist", member.Inputs("chkSelected")[0], "on");
+			Assert.Contains("Alpha Song Artist One", member.Text);
+
+			Site.Sql("DELETE FROM customer WHERE email = 'gus@example.com'");
+			member.Get("Login.aspx?reload=1");
+			member.NewSession();
+			member.Get("Songs.aspx");
+			Assert.Contains("Alpha Song Artist One", member.Text);
+			member.Get("Playlists.aspx");
+			Assert.Contains("New playlist", member.Text);
 		}
 
 		[Fact]

@@ -312,7 +312,7 @@ namespace SqlServer
 							{
 								DateTime value = reader.GetDateTime(i);
 								w.Write((value.Date - new DateTime(1900, 1, 1)).Days);
-								w.Write((uint)(value.TimeOfDay.Ticks * 3 / 100000));
+								w.Write((uint)((value.TimeOfDay.Ticks * 3 + 50000) / 100000));
 							}
 							break;
 						default:

@@ -32,7 +32,6 @@ namespace SqlServer
 		{
 			RegexOptions options = RegexOptions.IgnoreCase;
 			statement = Regex.Replace(statement, @"^INSERT\s+(?!INTO\b)", "INSERT INTO ", options);
-			statement = Regex.Replace(statement, @"IDENT_CURRENT\s*\(\s*'(\w+)'\s*\)", "(SELECT seq FROM sqlite_sequence WHERE name = '$1')", options);
 			statement = Regex.Replace(statement, @"@@IDENTITY|SCOPE_IDENTITY\s*\(\s*\)", "last_insert_rowid()", options);
 			return Regex.Replace(statement, @"\bint\s+IDENTITY\s*\(\s*1\s*,\s*1\s*\)\s+PRIMARY\s+KEY", "INTEGER PRIMARY KEY AUTOINCREMENT", options);
 		}
